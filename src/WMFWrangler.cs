@@ -44,7 +44,8 @@ namespace DalsaLor
 		}
 		
 		/// <summary>
-		/// SongData must hold every SongAttributes name, and also "Title" for the error message.
+		/// Writes the SongAttributes names that SongData holds; the others stay as they are in the
+		/// file. SongData must hold "Title" for the error message.
 		/// </summary>
 		public bool WriteSongFile(string outFile)
 		{
@@ -93,9 +94,9 @@ namespace DalsaLor
 			// first element specifies desired, in_attribute
 			for(int i=0; i <= SongAttributes.GetUpperBound(0); i++)
 			{
-				if (! writeString(SongAttributes[i].ToString(), SongData[SongAttributes[i]].ToString())) return false;
+				if (SongData.ContainsKey(SongAttributes[i]) && ! writeString(SongAttributes[i].ToString(), SongData[SongAttributes[i]].ToString())) return false;
 			}
-			// Changes reach the file through Flush, which runs only once every attribute has been
+			// Changes reach the file through Flush, which runs only once every held attribute has been
 			// set; the first failing attribute stops the loop.
 			metadataEditor.Flush();
 			return true;
