@@ -1,0 +1,172 @@
+using System;
+using System.IO;
+using System.Text.RegularExpressions;
+using System.Windows.Forms;
+using Xunit;
+
+namespace DalsaLor
+{
+	/// <summary>
+	/// One test a job, through IOWrangler joined to a WMFWrangler and a two-panel StatusBar as
+	/// CalneriaForm joins them, on copies of sample.wma in a temporary folder. The tests share one
+	/// class, so they run one at a time: two of them change the working directory.
+	/// </summary>
+	public class JobTests : IDisposable
+	{
+		private string dir = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
+		private string cwd = Environment.CurrentDirectory;
+		private WMFWrangler wmw = new WMFWrangler();
+		private StatusBar statusBar = new StatusBar();
+		private IOWrangler iow;
+
+		public JobTests()
+		{
+			Directory.CreateDirectory(dir);
+			statusBar.Panels.Add("");
+			statusBar.Panels.Add("");
+			iow = new IOWrangler(ref wmw, ref statusBar);
+		}
+
+		public void Dispose()
+		{
+			Environment.CurrentDirectory = cwd;
+			Directory.Delete(dir, true);
+		}
+
+		/// <summary>
+		/// Copies sample.wma to path under dir and writes values in SongAttributes order, blanking
+		/// the others.
+		/// </summary>
+		private string makeSong(string path, params string[] values)
+		{
+			string file = Path.Combine(dir, path);
+			Directory.CreateDirectory(Path.GetDirectoryName(file));
+			File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "sample.wma"), file);
+			wmw.SongData.Clear();
+			for (int i = 0; i < wmw.SongAttributes.Length; i++)
+			{
+				wmw.SongData[wmw.SongAttributes[i]] = i < values.Length ? values[i] : "";
+			}
+			Assert.True(wmw.WriteSongFile(file));
+			return file;
+		}
+
+		private string readTag(string file, string name)
+		{
+			Assert.True(wmw.ReadSongFile(file));
+			return wmw.SongData[name].ToString();
+		}
+
+		private static string box(Form form, string name)
+		{
+			return form.Controls.Find(name, true)[0].Text;
+		}
+
+		[Fact]
+		public void LogMetadataWritesTheTagsOfEveryFileBelowTheSource()
+		{
+			makeSong("src/01.wma", "Song1", "R&B <Band>");
+			makeSong("src/disc1/02.wma", "Song2", "Band2", "2001");
+			string log = Path.Combine(dir, "log.xml");
+			Assert.Equal(2, iow.CreateLogFile(Path.Combine(dir, "src"), log));
+			string xml = File.ReadAllText(log);
+			Assert.Equal(2, Regex.Matches(xml, "<Track>").Count);
+			Assert.Contains("<Value>Song1</Value>", xml);
+			Assert.Contains("<Value>R&amp;amp;B &amp;lt;Band&amp;gt;</Value>", xml);
+			Assert.Matches("<Name>WM/Year</Name>\\s*<Value>2001</Value>", xml);
+
+			Directory.CreateDirectory(Path.Combine(dir, "empty"));
+			Assert.Equal(0, new IOWrangler(ref wmw, ref statusBar).CreateLogFile(Path.Combine(dir, "empty"), log));
+			Assert.Equal("No files found in specified directory.", statusBar.Panels[1].Text);
+		}
+
+		[Fact]
+		public void RestoreMetadataWritesTheLoggedTracksToTheFiles()
+		{
+			makeSong("src/01.wma", "Song1", "R&B <Band>", "2001");
+			string log = Path.Combine(dir, "log.xml");
+			iow.CreateLogFile(Path.Combine(dir, "src"), log);
+			string song = makeSong("dst/01.wma", "Old", "Old", "1999", "Composer");
+			Assert.True(iow.ReadLogFile(Path.Combine(dir, "dst"), log));
+			Assert.Equal("Song1", readTag(song, "Title"));
+			Assert.Equal("R&B <Band>", readTag(song, "Author"));
+			Assert.Equal("2001", readTag(song, "WM/Year"));
+			Assert.Equal("", readTag(song, "WM/Composer"));
+		}
+
+		[Fact]
+		public void ClearMetadataBlanksEveryAttribute()
+		{
+			string song = makeSong("dst/01.wma", "Song1", "Band1", "1999", "Composer", "Publisher", "Genre", "Album");
+			Assert.True(iow.ClearMetadata(Path.Combine(dir, "dst")));
+			Assert.Equal("1 tracks processed.", statusBar.Panels[0].Text);
+			wmw.ReadSongFile(song);
+			foreach (string name in wmw.SongAttributes)
+			{
+				Assert.Equal("", wmw.SongData[name]);
+			}
+		}
+
+		[Fact]
+		public void ExcelImportWritesRowNToFileN()
+		{
+			string first = makeSong("dst/01.wma", "Old", "Old");
+			string second = makeSong("dst/02.wma", "Old", "Old");
+			iow.ReadTSV(Path.Combine(dir, "dst"), "Song1\tBand1\t2001\r\nSong2\tBand2\t2002\r\nSong3\tBand3\t2003");
+			// the third row finds no file
+			Assert.Equal("2 tracks processed.", statusBar.Panels[0].Text);
+			Assert.Equal("Song1", readTag(first, "Title"));
+			Assert.Equal("2001", readTag(first, "WM/Year"));
+			Assert.Equal("Band2", readTag(second, "Author"));
+		}
+
+		[Fact]
+		public void RenameNamesTheFilesFromTheFormatTokens()
+		{
+			makeSong("dst/01.wma", "Song: 1?", "Band", "1999", "", "", "", "Album");
+			Assert.True(iow.RenameFiles("%a - %A - %t (%y)", Path.Combine(dir, "dst")));
+			Assert.Equal(new string[] { "Band - Album - Song- 1 (1999).wma" },
+				Array.ConvertAll(Directory.GetFiles(Path.Combine(dir, "dst")), Path.GetFileName));
+		}
+
+		[Fact]
+		public void PreferencesAreSavedAndLoadedAtTheNextStart()
+		{
+			Environment.CurrentDirectory = dir;
+			Calneria saved = new Calneria();
+			saved.LoadPreferences();
+			saved.Settings["ReadDir"] = "/music/R&B <new>";
+			saved.Settings["WriteDir"] = "/ripped";
+			saved.Settings["XmlPath"] = "/music/log.xml";
+			saved.Settings["FormatString"] = "%y %t";
+			saved.SavePreferences();
+			Calneria loaded = new Calneria();
+			loaded.LoadPreferences();
+			foreach (string key in new string[] { "ReadDir", "WriteDir", "XmlPath", "FormatString" })
+			{
+				Assert.Equal(saved.Settings[key], loaded.Settings[key]);
+			}
+		}
+
+		[Fact]
+		public void StartFillsTheWindowAndTheAboutDialog()
+		{
+			Environment.CurrentDirectory = dir;
+			File.WriteAllText("calneria.xml", "<?xml version=\"1.0\"?><Settings><ReadDir>/music</ReadDir><FormatString>%t</FormatString></Settings>");
+			using (CalneriaForm form = new CalneriaForm())
+			{
+				Assert.Equal("WUMPUSone ID3 Tag Tool", form.Text);
+				Assert.Equal("/music", box(form, "txtFromDir"));
+				Assert.Equal("%t", box(form, "txtFormatString"));
+				Assert.Equal("c:\\", box(form, "txtToDir"));
+				Assert.StartsWith("Title\tAuthor\tWM/Year\t", box(form, "txtImport"));
+				Assert.Contains("%A - WM/AlbumTitle", box(form, "txtFormatStringIns"));
+			}
+			using (About about = new About(new Calneria()))
+			{
+				Assert.Equal("1.00", box(about, "lblVersion"));
+				Assert.StartsWith("(C) Copyright 2005", box(about, "txtLicense"));
+			}
+		}
+	}
+}
