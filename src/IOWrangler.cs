@@ -46,6 +46,8 @@ namespace DalsaLor
 		{
 			// build array of WMA files in all directories below root
 			updateStatus("Scanning Directories...");
+			allDirs.Clear();
+			dirStatus.Clear();
 			allDirs.Add(rootDir);
 			getAllSubDirs(rootDir);
 			// Sorting puts the files into the log in path order.
@@ -155,7 +157,7 @@ namespace DalsaLor
 			bool goAgain=false;
 			int dirCount;
 			dirCount=addDirList(rootDir);
-			if (dirCount>0) goAgain=true;
+			if (dirCount>=0) goAgain=true;
 			while (goAgain ==true)
 			{
 				goAgain=checkDirectories();

@@ -66,8 +66,10 @@ namespace DalsaLor
 		public void LogMetadataWritesTheTagsOfEveryFileBelowTheSource()
 		{
 			makeSong("src/01.wma", "Song1", "R&B <Band>");
-			makeSong("src/disc1/02.wma", "Song2", "Band2", "2001");
+			makeSong("src/disc1/cd/02.wma", "Song2", "Band2", "2001");
 			string log = Path.Combine(dir, "log.xml");
+			// a single subfolder with its own subfolder, and a second run in the same window
+			Assert.Equal(2, iow.CreateLogFile(Path.Combine(dir, "src"), log));
 			Assert.Equal(2, iow.CreateLogFile(Path.Combine(dir, "src"), log));
 			string xml = File.ReadAllText(log);
 			Assert.Equal(2, Regex.Matches(xml, "<Track>").Count);
