@@ -79,7 +79,7 @@ namespace DalsaLor
 		
 		/// <summary>
 		/// Writes log records to the .wma files directly in rootDir, without subfolders, by
-		/// position: the nth Track goes to the nth file as GetFiles lists them. Always returns
+		/// position: the nth Track goes to the nth file in name order. Always returns
 		/// true.
 		/// </summary>
 		public bool ReadLogFile(string rootDir, string xmlPath)
@@ -243,8 +243,10 @@ namespace DalsaLor
 			DirectoryInfo dirInfo = new DirectoryInfo(dir);
 			if (dirInfo.Exists)
 			{
-				// Takes only .wma files; returns null when dir does not exist.
+				// Takes only .wma files, in name order ignoring case as Windows lists them; returns
+				// null when dir does not exist.
 				files=dirInfo.GetFiles("*.wma");
+				Array.Sort(files, (a, b) => String.Compare(a.Name, b.Name, StringComparison.OrdinalIgnoreCase));
 			}
 			return files;
 		}

@@ -83,17 +83,24 @@ namespace DalsaLor
 		}
 
 		[Fact]
-		public void RestoreMetadataWritesTheLoggedTracksToTheFiles()
+		public void RestoreMetadataWritesTheLoggedTracksToTheFilesInNameOrder()
 		{
 			makeSong("src/01.wma", "Song1", "R&B <Band>", "2001");
+			makeSong("src/02.wma", "Song2");
+			makeSong("src/03.wma", "Song3");
 			string log = Path.Combine(dir, "log.xml");
 			iow.CreateLogFile(Path.Combine(dir, "src"), log);
-			string song = makeSong("dst/01.wma", "Old", "Old", "1999", "Composer");
+			// made in another order than their names, one with a capital
+			string third = makeSong("dst/c.wma", "Old");
+			string first = makeSong("dst/A.wma", "Old", "Old", "1999", "Composer");
+			string second = makeSong("dst/b.wma", "Old");
 			Assert.True(iow.ReadLogFile(Path.Combine(dir, "dst"), log));
-			Assert.Equal("Song1", readTag(song, "Title"));
-			Assert.Equal("R&B <Band>", readTag(song, "Author"));
-			Assert.Equal("2001", readTag(song, "WM/Year"));
-			Assert.Equal("", readTag(song, "WM/Composer"));
+			Assert.Equal("Song1", readTag(first, "Title"));
+			Assert.Equal("R&B <Band>", readTag(first, "Author"));
+			Assert.Equal("2001", readTag(first, "WM/Year"));
+			Assert.Equal("", readTag(first, "WM/Composer"));
+			Assert.Equal("Song2", readTag(second, "Title"));
+			Assert.Equal("Song3", readTag(third, "Title"));
 		}
 
 		[Fact]
