@@ -124,6 +124,7 @@ namespace DalsaLor
 		public void ReadTSV(string rootDir, string text)
 		{
 			updateStatus("Scanning files...");
+			allFiles.Clear();
 			addFileList(rootDir);
 			updateStatus("Parsing TSV...");
 			int recordCount=parseTSV(text);
