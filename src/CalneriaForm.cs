@@ -643,7 +643,7 @@ namespace DalsaLor
 			// text is ignored rather than sent to ReadTSV.
 			if(this.checkParameters(false, true, false) && this.txtImport.Text.Trim() != "")
 			{
-				iow.ReadTSV(this.txtToDir.Text.Trim(), this.txtImport.Text.Trim());
+				iow.ReadTSV(this.txtToDir.Text.Trim(), this.txtImport.Text);
 			}
 		}
 

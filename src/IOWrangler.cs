@@ -431,9 +431,9 @@ namespace DalsaLor
 			rowValues=text.Split(rowDelimiters);
 			for (rowCount=0; rowCount <= rowValues.GetUpperBound(0); rowCount++)
 			{
-				// A row needs a tab after its first character: rows without tabs, or starting with
-				// one, are skipped.
-				if (rowValues[rowCount].IndexOf((char)9) > 0)
+				// A row that holds a tab is a record, even with an empty first cell; rows without
+				// one are skipped.
+				if (rowValues[rowCount].IndexOf((char)9) >= 0)
 				{
 					colValues=rowValues[rowCount].Split(colDelimiters);
 					colCount=0;

@@ -119,14 +119,20 @@ namespace DalsaLor
 		[Fact]
 		public void ExcelImportWritesRowNToFileN()
 		{
+			string source = makeSong("src/01.wma", "Source");
+			iow.CreateLogFile(Path.Combine(dir, "src"), Path.Combine(dir, "log.xml"));
 			string first = makeSong("dst/01.wma", "Old", "Old");
-			string second = makeSong("dst/02.wma", "Old", "Old");
-			iow.ReadTSV(Path.Combine(dir, "dst"), "Song1\tBand1\t2001\r\nSong2\tBand2\t2002\r\nSong3\tBand3\t2003");
-			// the third row finds no file
+			string second = makeSong("dst/02.wma", "Old", "Old", "1999");
+			// an empty first cell, a short row, and a third row that finds no file
+			iow.ReadTSV(Path.Combine(dir, "dst"), "\tBand1\t2001\r\nSong2\tBand2\r\nSong3\tBand3\t2003");
 			Assert.Equal("2 tracks processed.", statusBar.Panels[0].Text);
-			Assert.Equal("Song1", readTag(first, "Title"));
+			Assert.Equal("", readTag(first, "Title"));
+			Assert.Equal("Band1", readTag(first, "Author"));
 			Assert.Equal("2001", readTag(first, "WM/Year"));
+			Assert.Equal("Song2", readTag(second, "Title"));
 			Assert.Equal("Band2", readTag(second, "Author"));
+			Assert.Equal("1999", readTag(second, "WM/Year"));
+			Assert.Equal("Source", readTag(source, "Title"));
 		}
 
 		[Fact]
