@@ -338,7 +338,6 @@ namespace DalsaLor
             // 
             // cmdImport
             // 
-            this.cmdImport.Enabled = false;
             this.cmdImport.Location = new System.Drawing.Point(276, 128);
             this.cmdImport.Name = "cmdImport";
             this.cmdImport.Size = new System.Drawing.Size(168, 36);
