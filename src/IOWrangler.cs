@@ -393,7 +393,7 @@ namespace DalsaLor
 						break;
 				}
 			}
-			if (allFiles.Count > rCount +1)
+			if (allFiles.Count > rCount)
 			{
 				MessageBox.Show("Warning! More tracks in directory than in XML.");
 				return;
