@@ -96,8 +96,8 @@ namespace DalsaLor
 			{
 				if (SongData.ContainsKey(SongAttributes[i]) && ! writeString(SongAttributes[i].ToString(), SongData[SongAttributes[i]].ToString())) return false;
 			}
-			// Changes reach the file through Flush, which runs only once every held attribute has been
-			// set; the first failing attribute stops the loop.
+			// Changes reach the file through Flush, which runs only once every held attribute has
+			// been set; the first failing attribute stops the loop.
 			metadataEditor.Flush();
 			return true;
 		}
