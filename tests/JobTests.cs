@@ -78,7 +78,7 @@ namespace DalsaLor
 			Assert.Matches("<Name>WM/Year</Name>\\s*<Value>2001</Value>", xml);
 
 			Directory.CreateDirectory(Path.Combine(dir, "empty"));
-			Assert.Equal(0, new IOWrangler(ref wmw, ref statusBar).CreateLogFile(Path.Combine(dir, "empty"), log));
+			Assert.Equal(0, iow.CreateLogFile(Path.Combine(dir, "empty"), log));
 			Assert.Equal("No files found in specified directory.", statusBar.Panels[1].Text);
 		}
 
