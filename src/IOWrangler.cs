@@ -503,8 +503,8 @@ namespace DalsaLor
 			int recordCount=0;
 			for (recordCount=0; recordCount < allFiles.Count; recordCount++)
 			{
-				// read song data
-				wmw.ReadSongFile(allFiles[recordCount].ToString());
+				// read song data; a file that cannot be opened keeps its name
+				if (!wmw.ReadSongFile(allFiles[recordCount].ToString())) continue;
 				oldFN=allFiles[recordCount].ToString();
 				newFN=buildFN(format, oldFN);
 				if (newFN != oldFN)

@@ -31,13 +31,21 @@ namespace DalsaLor
 		{
 		}
 		/// <summary>
-		/// Returns false when the file could not be opened.
+		/// Returns false when the file could not be opened; SongData then holds "" for every
+		/// SongAttributes name.
 		/// </summary>
 		public bool ReadSongFile(string inFile)
 		{
 			// opens file, reads specified attributes, and closes file
 			// returns true if operation concluded without error, else false
 			bool success=openWMFFile(inFile);
+			if (!success)
+			{
+				// nothing was opened, so no editor is read or closed
+				SongData.Clear();
+				for(int i=0; i <= SongAttributes.GetUpperBound(0); i++) SongData.Add(SongAttributes[i], "");
+				return false;
+			}
 			readSongData();
 			closeWMFFile();
 			return success;
