@@ -60,6 +60,7 @@ namespace DalsaLor
 			// opens file, writes specified attribute values, closes
 			// returns true if operation sucessful
 			bool success=openWMFFile(outFile);
+			if (!success) return false;
 			if (!writeSongData())
 			{
 				MessageBox.Show("Error. Could not write data for "+SongData["Title"].ToString());
