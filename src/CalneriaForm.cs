@@ -419,7 +419,7 @@ namespace DalsaLor
             // miExit
             // 
             this.miExit.Index = 0;
-            this.miExit.Shortcut = System.Windows.Forms.Shortcut.CtrlX;
+            this.miExit.Shortcut = System.Windows.Forms.Shortcut.CtrlQ;
             this.miExit.Text = "E&xit";
             // 
             // menuItem2

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Reflection;
 using System.Text.RegularExpressions;
 using System.Windows.Forms;
 using Xunit;
@@ -176,6 +177,11 @@ namespace DalsaLor
 				Assert.Equal("c:\\", box(form, "txtToDir"));
 				Assert.StartsWith("Title\tAuthor\tWM/Year\t", box(form, "txtImport"));
 				Assert.Contains("%A - WM/AlbumTitle", box(form, "txtFormatStringIns"));
+				// the cut keystroke in the format box is left to the box and keeps the window open
+				form.Show();
+				Message cut = new Message();
+				typeof(Control).GetMethod("ProcessCmdKey", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(form.Controls.Find("txtFormatString", true)[0], new object[] { cut, Keys.Control | Keys.X });
+				Assert.True(form.Visible);
 			}
 			using (About about = new About(new Calneria()))
 			{
