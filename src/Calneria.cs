@@ -146,11 +146,12 @@ namespace DalsaLor
 		{
 			// replaces all xml specific substrings within a supplied string
 			string outString=inString;
-			outString=outString.Replace("&amp;", "&");
 			outString=outString.Replace("&gt;", ">");
 			outString=outString.Replace("&lt;", "<");
 			outString=outString.Replace("&apos;", "'");
 			outString=outString.Replace("&quot;", "\x22");
+			// & is restored last, so text such as "&lt;" that it uncovers stays as it is.
+			outString=outString.Replace("&amp;", "&");
 			return outString;
 		}
 	}
