@@ -103,7 +103,8 @@ namespace DalsaLor
 			}
 			catch
 			{
-				// no preferences file, exit
+				// no readable preferences file: release it and keep the defaults
+				xReader.Close();
 				return;
 			}
 			// read to start node
