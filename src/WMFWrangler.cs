@@ -253,17 +253,17 @@ namespace DalsaLor
 					else if (0xfe == Convert.ToInt16(attrValue[0]) &&
 							   0xff == Convert.ToInt16(attrValue[1]) ) 
 					{
-						outString += "\"UTF-16LE BOM+";
+						outString += "\"UTF-16BE BOM+";
 						if (4 <= attrValueLen) {
 							for (int iCnt = 0; iCnt < attrValue.Length-2; iCnt += 2) {
-								outString += Convert.ToString(BitConverter.ToChar(attrValue,iCnt));
+								outString += Convert.ToString((char)(attrValue[iCnt] << 8 | attrValue[iCnt+1]));
 							}
 						}
 					}
 					else if (0xff ==  Convert.ToInt16(attrValue[0]) &&
 							  0xfe ==  Convert.ToInt16(attrValue[1])) 
 					{
-						outString = "\"UTF-16BE BOM+";
+						outString = "\"UTF-16LE BOM+";
 						if (4 <= attrValueLen) {
 							for (int iCnt = 0; iCnt < attrValue.Length-2; iCnt += 2) {
 								outString+= Convert.ToString(BitConverter.ToChar(attrValue,iCnt));
