@@ -65,15 +65,21 @@ namespace DalsaLor
 			wmw.SongData.Clear();
 			if (!createnewLog(xmlPath)) return 0;
 			updateStatus("Scanning song data...");
-			// for each file in file list
-			for (int i=0; i < allFiles.Count; i++)
+			try
 			{
-				// read song data
-				wmw.ReadSongFile(allFiles[i].ToString());
-				// write data to log
-				writeSong();
+				// for each file in file list
+				for (int i=0; i < allFiles.Count; i++)
+				{
+					// read song data
+					wmw.ReadSongFile(allFiles[i].ToString());
+					// write data to log
+					writeSong();
+				}
 			}
-			closeNewLog();
+			finally
+			{
+				closeNewLog();
+			}
 			return allFiles.Count;
 		}
 		
@@ -89,8 +95,14 @@ namespace DalsaLor
 			addFileList(rootDir);
 			wmw.SongData.Clear();
 			openLog(xmlPath);
-			readLog();
-			closeLog();
+			try
+			{
+				readLog();
+			}
+			finally
+			{
+				closeLog();
+			}
 			return true;
 		}
 		
