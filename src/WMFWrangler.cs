@@ -43,7 +43,10 @@ namespace DalsaLor
 			{
 				// nothing was opened, so no editor is read or closed
 				SongData.Clear();
-				for(int i=0; i <= SongAttributes.GetUpperBound(0); i++) SongData.Add(SongAttributes[i], "");
+				for(int i=0; i <= SongAttributes.GetUpperBound(0); i++)
+				{
+					SongData.Add(SongAttributes[i], "");
+				}
 				return false;
 			}
 			readSongData();
