@@ -14,16 +14,16 @@ namespace DalsaLor
 		private System.Windows.Forms.Label label2;
 		private System.Windows.Forms.TextBox txtLicense;
 		private System.Windows.Forms.Label lblVersion;
-		private Calneria w;
+		private Calneria calneria;
 		/// <summary>
 		/// Required designer variable.
 		/// </summary>
 		private System.ComponentModel.Container components = null;
 
-		public About(Calneria wTemp)
+		public About(Calneria calneriaTemp)
 		{
 			InitializeComponent();
-			w=wTemp;
+			calneria=calneriaTemp;
 			// Handlers are attached here rather than in the designer code; Dispose detaches Click.
 			cmdClose.Click += new System.EventHandler(this.cmdClose_Click);
 			lblLink.LinkClicked += new System.Windows.Forms.LinkLabelLinkClickedEventHandler(this.lblLink_LinkClicked);
@@ -31,16 +31,16 @@ namespace DalsaLor
 			CancelButton=cmdClose;
 			AcceptButton=cmdClose;
 			// configure form customizable elements
-			lblLink.Text=w.LinkURL;
-			lblLink.Links[0].LinkData=w.LinkURL;
+			lblLink.Text=calneria.LinkURL;
+			lblLink.Links[0].LinkData=calneria.LinkURL;
 			lblLink.Links[0].Enabled=true;
-			lblVersion.Text=w.Version;
+			lblVersion.Text=calneria.Version;
 			setAboutText();
-			picCalneria.Image=w.CalneriaGraphic;
-			Icon=w.CalneriaIcon;
+			picCalneria.Image=calneria.CalneriaGraphic;
+			Icon=calneria.CalneriaIcon;
 			// Replaces the designer caption with the title from Calneria.
-			this.Text=w.Title;
-			txtLicense.Text=w.CalneriaLicense;
+			this.Text=calneria.Title;
+			txtLicense.Text=calneria.CalneriaLicense;
 		}
 
 		protected override void Dispose(bool disposing)
@@ -157,7 +157,7 @@ namespace DalsaLor
 		private void lblLink_LinkClicked(object sender, System.Windows.Forms.LinkLabelLinkClickedEventArgs e)
 		{
 			// Hands LinkURL to the shell, which opens it with the associated program.
-			Process.Start(w.LinkURL);
+			Process.Start(calneria.LinkURL);
 		}
 
 	}

@@ -63,7 +63,7 @@ namespace DalsaLor
 		/// This object supplies the title, icon and persisted settings, and is passed to the About
 		/// dialog.
 		/// </summary>
-		private Calneria w;
+		private Calneria calneria;
 		#endregion
 
 		#region constructor
@@ -77,7 +77,7 @@ namespace DalsaLor
 			// must be initialized after InitializeComponent call
 			iow = new IOWrangler(ref wmw, ref statusBar);
 
-			w = new Calneria();
+			calneria = new Calneria();
 
 			// create event listeners
 			miExit.Click += new EventHandler(this.miExit_Click);
@@ -93,18 +93,18 @@ namespace DalsaLor
 			radWrite.CheckedChanged += new EventHandler(this.radWrite_CheckedChanged);
 
 			// load our preferences
-			w.LoadPreferences();
+			calneria.LoadPreferences();
 
 			// apply our loaded preferences to our form
-			this.Text = w.Title;
-			this.Icon = w.CalneriaIcon;
+			this.Text = calneria.Title;
+			this.Icon = calneria.CalneriaIcon;
 			// LoadPreferences must run first, because these four Settings keys fill the path and
 			// format boxes. The same keys are written back in OnClosing, so a setting survives
 			// between runs only if it appears in both places.
-			this.txtFromDir.Text = w.Settings["ReadDir"].ToString();
-			this.txtToDir.Text = w.Settings["WriteDir"].ToString();
-			this.txtXMLPath.Text = w.Settings["XmlPath"].ToString();
-			this.txtFormatString.Text = w.Settings["FormatString"].ToString();
+			this.txtFromDir.Text = calneria.Settings["ReadDir"].ToString();
+			this.txtToDir.Text = calneria.Settings["WriteDir"].ToString();
+			this.txtXMLPath.Text = calneria.Settings["XmlPath"].ToString();
+			this.txtFormatString.Text = calneria.Settings["FormatString"].ToString();
 			// The import box starts out holding the field list from IOWrangler, so the user sees
 			// which columns the pasted tab-separated rows are expected to have.
 			this.txtImport.Text = iow.GetTSVFields();
@@ -598,7 +598,7 @@ namespace DalsaLor
 
 		private void miAbout_Click(object sender, System.EventArgs e)
 		{
-			About frmAbout = new About(w);
+			About frmAbout = new About(calneria);
 
 			frmAbout.ShowDialog();
 		}
@@ -624,12 +624,12 @@ namespace DalsaLor
 		/// </summary>
 		protected override void OnClosing(CancelEventArgs e)
 		{
-			w.Settings["XmlPath"] = this.txtXMLPath.Text;
-			w.Settings["FormatString"] = this.txtFormatString.Text;
-			w.Settings["ReadDir"] = this.txtFromDir.Text;
-			w.Settings["WriteDir"] = this.txtToDir.Text;
+			calneria.Settings["XmlPath"] = this.txtXMLPath.Text;
+			calneria.Settings["FormatString"] = this.txtFormatString.Text;
+			calneria.Settings["ReadDir"] = this.txtFromDir.Text;
+			calneria.Settings["WriteDir"] = this.txtToDir.Text;
 			
-			w.SavePreferences();
+			calneria.SavePreferences();
 
 			base.OnClosing(e);
 		}
