@@ -51,7 +51,7 @@ namespace DalsaLor
 		private System.Windows.Forms.TextBox txtFromDir;
 		private System.Windows.Forms.Button cmdSelectFromDir;
 		private System.Windows.Forms.Button cmdSelectToDir;
-		private System.Windows.Forms.Label txtDestPath;
+		private System.Windows.Forms.Label lblDestPath;
 		private System.Windows.Forms.TextBox txtToDir;
 
 		/// <summary>
@@ -182,7 +182,7 @@ namespace DalsaLor
             this.miAbout = new System.Windows.Forms.MenuItem();
             this.txtToDir = new System.Windows.Forms.TextBox();
             this.cmdSelectToDir = new System.Windows.Forms.Button();
-            this.txtDestPath = new System.Windows.Forms.Label();
+            this.lblDestPath = new System.Windows.Forms.Label();
             ((System.ComponentModel.ISupportInitialize)(this.statusBarPanel1)).BeginInit();
             ((System.ComponentModel.ISupportInitialize)(this.statusBarPanel2)).BeginInit();
             this.tabControl1.SuspendLayout();
@@ -453,20 +453,20 @@ namespace DalsaLor
             this.cmdSelectToDir.TabIndex = 13;
             this.cmdSelectToDir.Text = "...";
             // 
-            // txtDestPath
+            // lblDestPath
             // 
-            this.txtDestPath.AutoSize = true;
-            this.txtDestPath.Location = new System.Drawing.Point(6, 48);
-            this.txtDestPath.Name = "txtDestPath";
-            this.txtDestPath.Size = new System.Drawing.Size(54, 16);
-            this.txtDestPath.TabIndex = 15;
-            this.txtDestPath.Text = "Dest Path";
+            this.lblDestPath.AutoSize = true;
+            this.lblDestPath.Location = new System.Drawing.Point(6, 48);
+            this.lblDestPath.Name = "lblDestPath";
+            this.lblDestPath.Size = new System.Drawing.Size(54, 16);
+            this.lblDestPath.TabIndex = 15;
+            this.lblDestPath.Text = "Dest Path";
             // 
             // CalneriaForm
             // 
             this.AutoScaleBaseSize = new System.Drawing.Size(5, 13);
             this.ClientSize = new System.Drawing.Size(466, 319);
-            this.Controls.Add(this.txtDestPath);
+            this.Controls.Add(this.lblDestPath);
             this.Controls.Add(this.txtToDir);
             this.Controls.Add(this.cmdSelectToDir);
             this.Controls.Add(this.tabControl1);
