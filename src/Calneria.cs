@@ -27,16 +27,15 @@ namespace DalsaLor
 		/// LoadPreferences must run first.
 		/// </summary>
 		public Hashtable Settings=new Hashtable();
-		private string assemblyLocation;
+		private string workingDirectory;
 		private string calneriaGraphicRes="DalsaLor.calneria.bmp";
 		private string calneriaIconRes="DalsaLor.App.ico";
 		private string calneriaLicenseRes="DalsaLor.license.txt";
 		
 		public Calneria()
 		{
-			// Uses the working directory, not the assembly's folder. It is captured once, so saves
-			// go here even if the directory later changes.
-			assemblyLocation = Environment.CurrentDirectory;
+			// Captured once, so saves go here even if the working directory later changes.
+			workingDirectory = Environment.CurrentDirectory;
 			getResources();
 		}
 
@@ -63,7 +62,7 @@ namespace DalsaLor
 			try
 			{
 				// Overwrites any earlier file; on failure nothing is written.
-				xWriter = new XmlTextWriter(assemblyLocation+"\\calneria.xml", Encoding.Unicode);
+				xWriter = new XmlTextWriter(workingDirectory+"\\calneria.xml", Encoding.Unicode);
 			}
 			catch (Exception ex)
 			{
