@@ -435,8 +435,8 @@ namespace DalsaLor
 		{
 			// LF and CR split separately, so CRLF text yields empty rows; these have no tab and
 			// are skipped.
-			char[] rowDelimiters= new char[2]{(char)10, (char)13};
-			char[] colDelimiters= new char[1]{(char)9};
+			char[] rowDelimiters= new char[2]{'\n', '\r'};
+			char[] colDelimiters= new char[1]{'\t'};
 			string[] rowValues;
 			string[] colValues;
 			int recordCount=0;
@@ -446,7 +446,7 @@ namespace DalsaLor
 			{
 				// A row that holds a tab is a record, even with an empty first cell; rows without
 				// one are skipped.
-				if (rowValues[rowCount].IndexOf((char)9) >= 0)
+				if (rowValues[rowCount].IndexOf('\t') >= 0)
 				{
 					colValues=rowValues[rowCount].Split(colDelimiters);
 					colCount=0;
