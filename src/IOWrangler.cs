@@ -272,7 +272,7 @@ namespace DalsaLor
 			string attrName;
 			for (int i=0; i <= wmw.SongAttributes.GetUpperBound(0); i++)
 			{
-				attrName=xmlSafe(wmw.SongAttributes[i].ToString());
+				attrName=xmlSafe(wmw.SongAttributes[i]);
 				attr=xmlSafe(wmw.SongData[wmw.SongAttributes[i]].ToString());
 				xWriter.WriteStartElement("Attribute");
 				xWriter.WriteElementString("Name", attrName);
@@ -319,7 +319,7 @@ namespace DalsaLor
 			string attrName;
 			for (int i=0; i <= wmw.SongAttributes.GetUpperBound(0); i++)
 			{
-				attrName=xmlSafe(wmw.SongAttributes[i].ToString());
+				attrName=xmlSafe(wmw.SongAttributes[i]);
 				attr=xmlSafe(wmw.SongData[wmw.SongAttributes[i]].ToString());
 				xWriter.WriteStartElement("Attribute");
 				xWriter.WriteElementString("Name", attrName);
@@ -455,7 +455,7 @@ namespace DalsaLor
 					// example, "Song\tBand" gives Title=Song and Author=Band.
 					while (colCount <= colValues.GetUpperBound(0) && colCount <= wmw.SongAttributes.GetUpperBound(0))
 					{
-						wmw.SongData.Add(wmw.SongAttributes[colCount].ToString(), colValues[colCount].ToString());
+						wmw.SongData.Add(wmw.SongAttributes[colCount], colValues[colCount]);
 						colCount++;
 					}
 					if (recordCount < allFiles.Count)
@@ -483,7 +483,7 @@ namespace DalsaLor
 			wmw.SongData.Clear();
 			for (int i=0; i <= wmw.SongAttributes.GetUpperBound(0); i++)
 			{
-				wmw.SongData.Add(wmw.SongAttributes[i].ToString(), "");
+				wmw.SongData.Add(wmw.SongAttributes[i], "");
 			}
 			for (int i=0; i < allFiles.Count; i++)
 			{

@@ -106,7 +106,7 @@ namespace DalsaLor
 			// first element specifies desired, in_attribute
 			for(int i=0; i <= SongAttributes.GetUpperBound(0); i++)
 			{
-				if (SongData.ContainsKey(SongAttributes[i]) && ! writeString(SongAttributes[i].ToString(), SongData[SongAttributes[i]].ToString())) return false;
+				if (SongData.ContainsKey(SongAttributes[i]) && ! writeString(SongAttributes[i], SongData[SongAttributes[i]].ToString())) return false;
 			}
 			// Changes reach the file through Flush, which runs only once every held attribute has
 			// been set; the first failing attribute stops the loop.
